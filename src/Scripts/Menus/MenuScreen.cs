@@ -301,7 +301,7 @@ public class MenuScreen : MonoBehaviour {
         return y - info.buttonsPadding.height + info.labelTopPadding;
     }
 
-    public void ShowDialog(string label, string message, DialogInfo.DialogButtonsType buttonsType, DialogInfo.DialogEventHandler onYes, DialogInfo.DialogEventHandler onNo, DialogInfo.DialogEventHandler onOk) {
+    public void ShowDialog(string label, string message, DialogInfo.DialogButtonsType buttonsType, DialogInfo.DialogEventHandler onYes = null, DialogInfo.DialogEventHandler onNo = null, DialogInfo.DialogEventHandler onOk = null) {
         if (IsDialogShown) {
             return;
         }

@@ -339,7 +339,7 @@ public class ObstaclesController : MonoBehaviour
                 obstaclesReq.Add(doubleStripesReq);
 
             }
-            if (obstacle.lenght > 0.001f && environment == BuildingsController.Environment.EnvironmentType.Grass)
+            if (obstacle.lenght > 0.001f && environment == BuildingsController.Environment.EnvironmentType.RiseField)
             {
                 var lenghtInParts = Mathf.FloorToInt(obstacle.lenght/4);
 

@@ -69,10 +69,10 @@ public class LocationMenuController : MonoBehaviour
         switch (index)
         {
             case 0:
-                PlayerPrefs.SetInt("GameMode", (int)Settings.GameMode.ScorePoints);
+                PlayerPrefs.SetInt("GameMode", (int)GameController.GameMode.Normal);
                 break;
             case 1:
-                PlayerPrefs.SetInt("GameMode", (int)Settings.GameMode.Survival);
+                PlayerPrefs.SetInt("GameMode", (int)GameController.GameMode.Survival);
                 break;
             default:
                 return;

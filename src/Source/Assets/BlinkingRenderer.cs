@@ -1,0 +1,24 @@
+using UnityEngine;
+
+// Shows and hides the renderers below it, once each period.
+public class BlinkingRenderer : MonoBehaviour
+{
+    public float period;
+
+    void Update()
+    {
+        SetVisible(transform, Time.time % period < period / 2);
+    }
+
+    private static void SetVisible(Transform target, bool visible)
+    {
+        if (target.renderer != null)
+        {
+            target.renderer.enabled = visible;
+        }
+        foreach (Transform child in target)
+        {
+            SetVisible(child, visible);
+        }
+    }
+}
