@@ -256,7 +256,7 @@ namespace UnityEngine
 
 		static IEnumerable<Collider> Colliders()
 		{
-			return Engine.SceneObjects.SelectMany(go => go.components.OfType<Collider>()).Where(c => c.Live);
+			return Engine.Objects.SelectMany(go => go.components.OfType<Collider>()).Where(c => c.Live);
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float distance)
