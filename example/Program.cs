@@ -73,7 +73,7 @@ public static class Host
 				var directions = new Dictionary<string, Vector2> { { "left", new Vector2(-1, 0) }, { "right", new Vector2(1, 0) }, { "up", new Vector2(0, 1) }, { "down", new Vector2(0, -1) } };
 				Vector2 step;
 				if (words.Length < 2 || !directions.TryGetValue(words[1], out step)) break;
-				var at = new Vector2(Screen.width / 2f, Screen.height / 2f);
+				var at = new Vector2(Screen.width / 2f - step.x * 150, Screen.height / 2f + step.y * 150);
 				Touch(TouchPhase.Began, at, Vector2.zero);
 				Frames(1);
 				for (int i = 0; i < 6; i++)
@@ -130,7 +130,8 @@ public static class Host
 		{
 			Vector3 p = runner.transform.InverseTransformPoint(obstacle.transform.position);
 			if (p.z < -5 || p.z > 120) continue;
-			string stripes = obstacle.FreeStripes != null ? "free " + string.Join(",", obstacle.FreeStripes) : "stripe " + Mathf.RoundToInt(p.x / runner.stripeWidth);
+			string stripes = obstacle.FreeStripes != null ? "free " + string.Join(",", obstacle.FreeStripes)
+				: obstacle.Width == Obstacle.ObstacleWidth.OneStripe ? "stripe " + obstacle.Stripe : "all stripes";
 			ahead.Add(string.Format("{0} {1} height {2:0.0} at {3:0} m", obstacle.Type, stripes, obstacle.transform.position.y, p.z));
 		}
 		Out.WriteLine("ahead: " + string.Join("; ", ahead));

@@ -269,7 +269,7 @@ static class Scenes
 	{
 		return new BuildingsController.Environment
 		{
-			Type = type, buildings = buildings.ToList(), lenght = 400, period = 2, xDistance = xDistance, straightRoad = straightRoad
+			Type = type, buildings = buildings.ToList(), lenght = 200, period = 2, xDistance = xDistance, straightRoad = straightRoad
 		};
 	}
 
@@ -461,6 +461,12 @@ static class Scenes
 		runner.personCamera = Make("PersonCamera", person.transform, 0, 1.5f, -0.5f).AddComponent<Camera>();
 		runner.inputController = input;
 		runner.terrainController = terrain;
+		// The scene's own values, as SpeedProperties gives them at Start.
+		runner.forwardMinMovingSpeed = speed.forwardMinMovingSpeed;
+		runner.forwardMaxMovingSpeed = speed.forwardMaxMovingSpeed;
+		runner.speedIncreasingTime = speed.speedIncreasingTime;
+		runner.movingUpAltitude = speed.movingUpAltitude;
+		runner.movingDownAltitude = speed.movingDownAltitude;
 		runner.stripeWidth = 9.5f;
 		runner.minStripe = -1;
 		runner.maxStripe = 1;

@@ -91,6 +91,11 @@ public class OptionsController : MonoBehaviour {
 		y += optionsPadding.y;
 		
 		GUI.skin = menuSkin;
+		GUI.Label(Tools.ScaledRect(optionsPos.x - optionsPadding.x, optionsPos.y+y, 200f, 50f), "Camera", labelStyle);
 		GUI.skin = optionsMenuSkin;
+		if(AudioController.ButtonSound(Tools.ScaledRect(optionsPos.x+optionsPadding.x - 35f, optionsPos.y+y-10, 60f, 35f),firstPersonCamera?"1st":"3rd")){
+			firstPersonCamera = !firstPersonCamera;
+		}
+		y += optionsPadding.y;
 	}
 }

@@ -434,6 +434,11 @@ public class StoreMenuController : MonoBehaviour
         GUIStyle bottleIconSkin = new GUIStyle { normal = { background = bottleIcon } };
         AudioController.ButtonSound(Tools.ScaleRect(bottlesIconRect, false, false), string.Empty, bottleIconSkin);                        
 
+        if (AudioController.ButtonSound(Tools.ScaleRect(getBottlesButtonRect), "Get Coins"))
+        {
+            SelectModeSceneController.Instance.SetUiType(SelectModeSceneController.UIType.BottlesMenu);
+        }
+
         if (AudioController.ButtonSound(Tools.ScaleRect(backButtonRect, true, false), "Back"))
         {            
             StoreButton.Instance.UncheckAll();
@@ -611,6 +616,13 @@ public class StoreMenuController : MonoBehaviour
 
     private void BuyBottles(string prod_id)
     {
+        InAppBilling.Purchase(prod_id, paid =>
+        {
+            if (paid)
+            {
+                AddBottlesToTotalBottlesCount(UpgradeEverythingBottlesQuantity);
+            }
+        });
     }    
     
     private static void AddBottlesToTotalBottlesCount(int addBottleCount)

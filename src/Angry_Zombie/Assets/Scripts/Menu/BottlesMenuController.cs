@@ -20,7 +20,7 @@ public class BottlesMenuController : MonoBehaviour
 	private const int UpgradeEverythingBottlesQuantity1 = 45000;
 	private const int UpgradeEverythingBottlesQuantity2 = 180000;
 	private const int UpgradeEverythingBottlesQuantity3 = 500000;
-	private const int UpgradeEverythingBottlesQuantity4 = 12000000;
+	private const int UpgradeEverythingBottlesQuantity4 = 1200000;
 
     private const int ShareOnFacebookBottlesQuantity = 500;
     private const int ShareOnTwitterBottlesQuantity = 500;
@@ -94,6 +94,12 @@ public class BottlesMenuController : MonoBehaviour
             BottlesButton.Instance.GetNonBoughtButtonsById(new List<string> { UpgradeEverythingButtonId, UpgradeEverythingButtonId1, UpgradeEverythingButtonId2, UpgradeEverythingButtonId3, UpgradeEverythingButtonId4, }),
             seriesInfo, handleTap);
         GUI.EndGroup();
+
+        GUI.BeginGroup(new Rect(0, Tools.ScaleScalar(pos), Screen.width, Screen.height));
+        pos += GetComponent<MenuScreen>().DisplayButtonsSeries("Free coins",
+            BottlesButton.Instance.GetNonBoughtButtonsById(new List<string> { ShareOnFacebookButtonId, ShareOnTwitterButtonId, LikeOnFacebookButtonId, FollowOnTwitterButtonId, SubscribeOnYoutubeButtonId }),
+            seriesInfo, handleTap);
+        GUI.EndGroup();
     }
 
 
@@ -149,14 +155,28 @@ public class BottlesMenuController : MonoBehaviour
 
     private void BuyBottles(string prod_id)
     {
+        InAppBilling.Purchase(prod_id, paid =>
+        {
+            foreach (BottlesButton button in BottlesButton.Instance.Buttons)
+            {
+                if (paid && button.InAppPurchaseId == prod_id)
+                {
+                    AddBottlesToTotalBottlesCount(button.BottlesCount);
+                }
+            }
+        });
     }
 
     private static void ShareOnFacebook()
     {
+        AddBottlesToTotalBottlesCount(ShareOnFacebookBottlesQuantity);
+        MarkButtonAsBought(ShareOnFacebookButtonId);
     }
 
     private static void ShareOnTwitter()
     {
+        AddBottlesToTotalBottlesCount(ShareOnTwitterBottlesQuantity);
+        MarkButtonAsBought(ShareOnTwitterButtonId);
     }
 
     private static void LikeOnFacebook()
