@@ -6,14 +6,15 @@ public class HostTests
 	public void MenuSceneStartsAndTheFirstLocationStartsARunThatRuns()
 	{
 		Player.Start();
-		string menu = Player.Play("show");
+		string menu = Player.Screen();
 		foreach (string button in new[] { "Play", "Options", "Stats", "Upgrades" })
 		{
 			Assert.Contains("button \"" + button + "\"", menu);
 		}
 
-		string loading = Player.Play("click 320 300", "click 320 400", "show");
-		Assert.Contains("\"Loading...\"", loading);
+		Player.Tap("Play");
+		Player.Tap("location-town");
+		Assert.Contains("\"Loading...\"", Player.Screen());
 
 		string run = Player.Play("wait 120", "show");
 		Assert.Contains("-- level 1", run);

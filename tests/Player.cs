@@ -1,18 +1,24 @@
 using System.IO;
+using System.Linq;
+using UnityEngine;
 
 // Plays the example's commands, as a player types them, and returns what it printed.
 static class Player
 {
-	public static string Start(string prefs = null)
+	public static string Start(params string[] prefs)
 	{
 		Host.Out = new StringWriter();
-		Host.Start(prefs, 1);
+		// The prefs file as a device keeps it: a key and a value a line.
+		string file = Path.GetTempFileName();
+		File.WriteAllLines(file, Enumerable.Range(0, prefs.Length / 2).Select(i => prefs[2 * i] + "\t" + prefs[2 * i + 1]));
+		Host.Start(file, 1);
 		return Host.Out.ToString();
 	}
 
 	public static string Play(params string[] commands)
 	{
 		Host.Out = new StringWriter();
+		System.Console.SetOut(Host.Out);
 		foreach (string command in commands)
 		{
 			Host.Command(command);
@@ -20,10 +26,26 @@ static class Player
 		return Host.Out.ToString();
 	}
 
-	// The main menu's Play, then a tap on the first location.
-	public static void StartRun()
+	public static DrawnControl Control(string textOrImage, int index = 0)
 	{
-		Start();
-		Play("click 320 300", "click 320 400", "wait 2");
+		return GUI.Drawn.Where(c => c.Text == textOrImage || c.Image == textOrImage || c.Kind == textOrImage).ElementAt(index);
+	}
+
+	// A tap in the middle of the control drawn with this text or image in the last frame.
+	public static string Tap(string textOrImage, int index = 0)
+	{
+		Rect r = Control(textOrImage, index).Rect;
+		return Play(string.Format("click {0} {1}", (int)(r.x + r.width / 2), (int)(r.y + r.height / 2)));
+	}
+
+	public static string Screen() { return Play("show"); }
+
+	// The main menu's Play, then a tap on the first location.
+	public static void StartRun(params string[] prefs)
+	{
+		Start(prefs);
+		Tap("Play");
+		Tap("location-town");
+		Play("wait 2");
 	}
 }
