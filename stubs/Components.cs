@@ -182,7 +182,31 @@ namespace UnityEngine
 
 		internal bool Live { get { return enabled && !destroyed && gameObject.inScene && gameObject.activeSelf; } }
 
-		internal virtual Bounds WorldBounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		// The collider as an oriented box: its centre, its three axes and its half sizes along them.
+		internal virtual Vector3[] Box { get { return new[] { transform.position, Vector3.right, Vector3.up, Vector3.forward, Vector3.zero }; } }
+
+		// Two oriented boxes overlap unless one of the fifteen axes of separation parts them.
+		internal bool Overlaps(Collider other)
+		{
+			Vector3[] a = Box, b = other.Box;
+			var axes = new List<Vector3> { a[1], a[2], a[3], b[1], b[2], b[3] };
+			for (int i = 1; i <= 3; i++)
+			{
+				for (int j = 1; j <= 3; j++) axes.Add(Vector3.Cross(a[i], b[j]));
+			}
+			Vector3 between = b[0] - a[0];
+			foreach (Vector3 axis in axes)
+			{
+				if (axis.magnitude < 1e-5f) continue;
+				float reach = 0;
+				for (int i = 1; i <= 3; i++)
+				{
+					reach += Math.Abs(Vector3.Dot(a[i], axis)) * a[4][i - 1] + Math.Abs(Vector3.Dot(b[i], axis)) * b[4][i - 1];
+				}
+				if (Math.Abs(Vector3.Dot(between, axis)) > reach) return false;
+			}
+			return true;
+		}
 
 		internal virtual bool Raycast(Ray ray, float maxDistance, out float distance)
 		{
@@ -207,7 +231,14 @@ namespace UnityEngine
 			}
 		}
 
-		internal override Bounds WorldBounds { get { return Renderer.WorldBox(transform, center, size); } }
+		internal override Vector3[] Box
+		{
+			get
+			{
+				Quaternion r = transform.rotation;
+				return new[] { transform.TransformPoint(center), r * Vector3.right, r * Vector3.up, r * Vector3.forward, Vector3.Scale(size, transform.lossyScale) * 0.5f };
+			}
+		}
 
 		internal override bool Raycast(Ray ray, float maxDistance, out float distance)
 		{
@@ -293,10 +324,9 @@ namespace UnityEngine
 			var now = new HashSet<Tuple<Collider, Collider>>();
 			foreach (Collider body in bodies)
 			{
-				Bounds box = body.WorldBounds;
 				foreach (Collider trigger in live)
 				{
-					if (trigger.isTrigger && trigger.gameObject != body.gameObject && box.Intersects(trigger.WorldBounds))
+					if (trigger.isTrigger && trigger.gameObject != body.gameObject && body.Overlaps(trigger))
 					{
 						now.Add(Tuple.Create(body, trigger));
 					}

@@ -40,6 +40,38 @@ static class Player
 
 	public static string Screen() { return Play("show"); }
 
+	static float Ahead(Component thing)
+	{
+		return PersonController.Instance.transform.InverseTransformPoint(thing.transform.position).z;
+	}
+
+	// Runs frames until an obstacle or item of this type lies this far ahead of the runner, or nearer.
+	public static Obstacle WaitFor(Obstacle.ObstacleType type, float metres)
+	{
+		for (int frame = 0; frame < 5000; frame++)
+		{
+			Obstacle next = ObstaclesController.Instance.generatedObstacles
+				.Where(o => o.gameObject.active && o.Type == type && Ahead(o) > 0).OrderBy(Ahead).FirstOrDefault();
+			if (next != null && Ahead(next) <= metres)
+			{
+				return next;
+			}
+			Host.Frames(1);
+		}
+		throw new System.Exception("no " + type + " came");
+	}
+
+	// How far ahead to swipe up or down so that the runner is highest or lowest as it passes.
+	public static float Lead
+	{
+		get
+		{
+			PersonController runner = PersonController.Instance;
+			float speed = runner.ForwardMovingSpeed;
+			return speed * (2 * Engine.FrameTime + 0.4f / Mathf.Sqrt(speed / runner.forwardMinMovingSpeed)) - 1.5f;
+		}
+	}
+
 	// The main menu's Play, then a tap on the first location.
 	public static void StartRun(params string[] prefs)
 	{

@@ -326,8 +326,10 @@ public class UIController : MonoBehaviour {
 	}
 	
 	void FacebookShareOnClicked() {
+		SocialNetwork.Facebook.Login(OnFacebookLogin);
 	}
 	void TwitterShareOnClicked() {
+		SocialNetwork.Twitter.Login(OnTwitterLogin);
 	}
 	
 	// Facebook
@@ -336,9 +338,11 @@ public class UIController : MonoBehaviour {
 	}
 	
 	public static void FacebookShowPostMessageDialog() {
+		SocialNetwork.Facebook.Post(String.Format("I scored {0:N0} points in Gangnam Run!", StatsController.Instance.Score), Instance.OnFacebookMessageSent);
 	}
 	
 	void OnFacebookMessageSent(string url) {
+		Debug.Log("Score shared on Facebook: " + url);
 	}
 	
 	static void OnTwitterLogin() {
@@ -346,9 +350,11 @@ public class UIController : MonoBehaviour {
 	}
 	
 	public static void TwitterComposeTweet() {
+		SocialNetwork.Twitter.Post(String.Format("I scored {0:N0} points in Gangnam Run!", StatsController.Instance.Score), url => Instance.OnTwitterMessageSent());
 	}
 	
 	public void OnTwitterMessageSent() {
+		Debug.Log("Score shared on Twitter");
 	}
 
 }

@@ -141,6 +141,7 @@ public class StatsController : MonoBehaviour
 		TotalDistance += Distance;
 		TotalBottles += BottlesCount;
 
+		CheckAchievements();
 		UpdateMultiplier();
 
 		SaveStats();
