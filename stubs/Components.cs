@@ -282,12 +282,24 @@ namespace UnityEngine
 		}
 
 		static HashSet<Tuple<Collider, Collider>> touching = new HashSet<Tuple<Collider, Collider>>();
+		static List<Collider> colliders;
+		static int collidersFrame = -1;
 
-		internal static void Reset() { touching.Clear(); }
+		internal static void Reset()
+		{
+			touching.Clear();
+			collidersFrame = -1;
+		}
 
+		// The scene's colliders are gathered once a frame; those inactive now are passed over.
 		static IEnumerable<Collider> Colliders()
 		{
-			return Engine.Objects.SelectMany(go => go.components.OfType<Collider>()).Where(c => c.Live);
+			if (collidersFrame != Time.frameCount)
+			{
+				colliders = Engine.Objects.SelectMany(go => go.components.OfType<Collider>()).ToList();
+				collidersFrame = Time.frameCount;
+			}
+			return colliders.Where(c => c.Live);
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float distance)

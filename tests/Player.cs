@@ -40,6 +40,11 @@ static class Player
 
 	public static string Screen() { return Play("show"); }
 
+	public static T[] Active<T>() where T : Component
+	{
+		return Engine.Objects.Where(go => go.active).Select(go => go.GetComponent<T>()).Where(c => c != null).ToArray();
+	}
+
 	static float Ahead(Component thing)
 	{
 		return PersonController.Instance.transform.InverseTransformPoint(thing.transform.position).z;
