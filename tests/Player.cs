@@ -50,13 +50,18 @@ static class Player
 		return PersonController.Instance.transform.InverseTransformPoint(thing.transform.position).z;
 	}
 
+	static Obstacle Next(Obstacle.ObstacleType type)
+	{
+		return ObstaclesController.Instance.generatedObstacles
+			.Where(o => o.gameObject.active && o.Type == type && Ahead(o) > 0).OrderBy(Ahead).FirstOrDefault();
+	}
+
 	// Runs frames until an obstacle or item of this type lies this far ahead of the runner, or nearer.
 	public static Obstacle WaitFor(Obstacle.ObstacleType type, float metres)
 	{
 		for (int frame = 0; frame < 5000; frame++)
 		{
-			Obstacle next = ObstaclesController.Instance.generatedObstacles
-				.Where(o => o.gameObject.active && o.Type == type && Ahead(o) > 0).OrderBy(Ahead).FirstOrDefault();
+			Obstacle next = Next(type);
 			if (next != null && Ahead(next) <= metres)
 			{
 				return next;
@@ -64,6 +69,27 @@ static class Player
 			Host.Frames(1);
 		}
 		throw new System.Exception("no " + type + " came");
+	}
+
+	// Moves the runner to this stripe, one swipe a stripe.
+	public static void Steer(float stripe)
+	{
+		while (Mathf.RoundToInt(stripe) != PersonController.Instance.CurrentStripe)
+		{
+			Play(stripe > PersonController.Instance.CurrentStripe ? "swipe right" : "swipe left");
+		}
+	}
+
+	// Runs frames, steering to the bottles ahead, until the runner has taken this many more.
+	public static void Collect(int count)
+	{
+		int goal = StatsController.Instance.BottlesCount + count;
+		for (int frame = 0; frame < 3000 && StatsController.Instance.BottlesCount < goal; frame++)
+		{
+			Obstacle bottle = Next(Obstacle.ObstacleType.Alcohol);
+			if (bottle != null && Ahead(bottle) < 40) Steer(bottle.Stripe);
+			Host.Frames(1);
+		}
 	}
 
 	// How far ahead to swipe up or down so that the runner is highest or lowest as it passes.

@@ -109,4 +109,208 @@ public class RunTests
 		Assert.Contains(bottles, i => bottles.Contains(i + period) && bottles.Contains(i + 2 * period));
 		Assert.Single(seen, o => Obstacle.IsPowerUpType(o.Item1));
 	}
+
+	[Fact]
+	public void BottlesAddCoinsAndScoreTimesTheMultiplierTwiceWithDoubleCoinsAndDistanceAddsScore()
+	{
+		Player.StartRun("Tutorial", "0", "Multiplier", "3", "WineBoosterPowerUpDurationTime", "35");
+		PersonController.Instance.GodMode = true;
+		StatsController stats = StatsController.Instance;
+		Player.Collect(2);
+		Assert.Equal(3 * stats.Distance + 15 * stats.BottlesCount, stats.Score);
+		// The texts show the figures as they stood when the game updated them, before this frame's run.
+		PersonController.Instance.enabled = false;
+		string screen = Player.Play("wait 1", "show");
+		Assert.Contains(string.Format("text Score \"{0:N0}\"", stats.Score), screen);
+		Assert.Contains(string.Format("text Coins \"{0}\"", stats.BottlesCount), screen);
+		Assert.Contains("text Multiplier \"3x\"", screen);
+		PersonController.Instance.enabled = true;
+
+		int before = stats.BottlesCount;
+		PowerUp.AttachPowerUp(PersonController.Instance.gameObject, PowerUp.PowerUpType.WineBooster, null);
+		Player.Collect(2);
+		Assert.Equal(3 * stats.Distance + 15 * before + 30 * (stats.BottlesCount - before), stats.Score);
+	}
+
+	[Fact]
+	public void WormholeFromTheRoadTurnsTheRunnerIntoTheRoosterClearsTheObstaclesAheadAndEndsAfterItsDuration()
+	{
+		Player.StartRun("Tutorial", "0", "WormHolePowerUpDurationTime", "15");
+		PersonController runner = PersonController.Instance;
+		runner.GodMode = true;
+		Player.Steer(Player.WaitFor(Obstacle.ObstacleType.Portal, 40).Stripe);
+		Player.WaitFor(Obstacle.ObstacleType.Portal, Player.Lead);
+		Player.Play("swipe down", "wait 5");
+
+		Assert.Equal(15f, runner.GetComponent<PowerUp>().duration);
+		Assert.True(runner.IsRooster);
+		string screen = Player.Screen();
+		Assert.Contains("<icon-wormhole>", screen);
+		Assert.Contains("Flash<flash>", screen);
+		Assert.Contains("BarForeground<bar-foreground>", screen);
+		Assert.Contains("runner: stripe 1, height 5.0, Rooster", screen);
+		Assert.DoesNotContain(ObstaclesController.Instance.generatedObstacles, o => o.gameObject.active && Obstacle.IsObstacle(o.gameObject));
+
+		Player.Play("wait 430");
+		Assert.True(runner.IsRooster);
+		Player.Play("wait 30");
+		Assert.False(runner.IsPowerUp());
+		Assert.Contains("runner: stripe 1, height 12.0, TheFatDragon", Player.Screen());
+	}
+
+	[Fact]
+	public void ShieldLetsAnObstaclePassAndMagnetShowsItsEffect()
+	{
+		Player.StartRun();
+		PersonController runner = PersonController.Instance;
+		Player.WaitFor(Obstacle.ObstacleType.ArcLeft, 30);
+		PowerUp.AttachPowerUp(runner.gameObject, PowerUp.PowerUpType.TigerClaw, null);
+		PowerUp.AttachPowerUp(runner.gameObject, PowerUp.PowerUpType.GoldenStaff, null);
+		Player.Play("wait 3");
+		Assert.True(runner.specialEffects.ShieldEffect.particles[0].enableEmission);
+		Assert.True(runner.specialEffects.MagnetEffect.particles[0].enableEmission);
+		Assert.False(runner.specialEffects.WineBoosterEffect.particles[0].enableEmission);
+		Player.Play("wait 60");
+		Assert.True(StatsController.Instance.Distance > 50);
+		Assert.Equal(1, PersonController.Lives);
+		Assert.False(PersonController.stopped);
+	}
+
+	[Fact]
+	public void CrashCostsALifeAndTheLastOneEndsTheRunWithStatsAchievementsAndTheDeathScreen()
+	{
+		Player.StartRun("HoverBoardIsBought", "1", "TotalDistance", "995", "Multiplier", "30");
+		Assert.Equal(2, PersonController.Lives);
+		while (StatsController.Instance.Score <= 1000)
+		{
+			Player.Play("wait 1");
+		}
+		Assert.Contains("NewHighscore<new-highscore>", Player.Play("wait 30", "show"));
+		Player.WaitFor(Obstacle.ObstacleType.ArcMiddle, 60);
+		Assert.Equal(1, PersonController.Lives);
+		Assert.False(PersonController.stopped);
+
+		Player.WaitFor(Obstacle.ObstacleType.ArcRight, 5);
+		Player.Play("wait 10");
+		Assert.True(PersonController.stopped);
+		Player.Play("wait 100");
+		StatsController stats = StatsController.Instance;
+		string death = Player.Screen();
+		Assert.Contains("button \"Play again\"", death);
+		Assert.Contains(string.Format("label \"{0} m\"", stats.Distance), death);
+		Assert.Contains(string.Format("label \"{0:N0}\"", stats.Score), death);
+		Assert.Equal(stats.Score, PlayerPrefs.GetInt("HighestScore"));
+		Assert.Equal(stats.Distance, PlayerPrefs.GetInt("LongestFly"));
+		Assert.Equal(1, PlayerPrefs.GetInt("TotalGames"));
+		Assert.Equal(995 + stats.Distance, PlayerPrefs.GetInt("TotalDistance"));
+		Assert.True(Social.Achievements.ContainsKey(AchievementsController.Fly1000MetersId));
+		Assert.Equal(31, PlayerPrefs.GetInt("Multiplier"));
+
+		Player.Tap("twitter-button");
+		Player.Tap("facebook-button");
+		Assert.Equal(string.Format("I scored {0:N0} points in Gangnam Run!", stats.Score), SocialNetwork.Twitter.Posts.Last());
+		Assert.Equal(SocialNetwork.Twitter.Posts.Last(), SocialNetwork.Facebook.Posts.Last());
+
+		Player.Tap("Main Menu");
+		Player.Play("wait 2");
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.Contains("button \"Play\"", Player.Screen());
+	}
+
+	[Fact]
+	public void PauseStopsTimeShowsTheRunAndResumesAfterTheCountdownOrAsksBeforeLeaving()
+	{
+		Player.StartRun();
+		Player.Play("wait 30");
+		Player.Tap("pause");
+		string paused = Player.Play("wait 1", "show");
+		foreach (string text in new[] { "Score:", "Distance:", "coins:", "Multiplier:", "Resume", "New Game", "Main Menu" })
+		{
+			Assert.Contains("\"" + text + "\"", paused);
+		}
+		float time = Time.time;
+		Player.Play("wait 10");
+		Assert.Equal(time, Time.time);
+
+		Player.Tap("New Game");
+		Assert.Contains("Wise Decision?", Player.Screen());
+		Player.Tap("No");
+		Assert.DoesNotContain("Wise Decision?", Player.Play("wait 1", "show"));
+		Assert.True(GameController.IsPaused);
+
+		Player.Tap("Resume");
+		Assert.Contains("Countdown<resume_timer_13>", Player.Screen());
+		Player.Play("wait 60");
+		Assert.True(GameController.IsPaused);
+		Player.Play("wait 45");
+		Assert.False(GameController.IsPaused);
+		Assert.True(Time.time > time);
+
+		Player.Tap("pause");
+		Player.Tap("Main Menu");
+		Player.Tap("Yes");
+		Player.Play("wait 2");
+		Assert.Equal(0, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void HardModeDrainsAlcoholThatBottlesRefillAndEndsTheRunWhenItIsEmpty()
+	{
+		Player.Start("SurvivalModeIsBought", "1");
+		Player.Tap("Play");
+		Player.Play("swipe left", "wait 10");
+		Player.Tap("location-hard-mode");
+		Player.Play("wait 3");
+		PersonController runner = PersonController.Instance;
+		Assert.True(GameController.IsSurvival);
+		Assert.Equal("skybox-survival", RenderSettings.skybox.name);
+		Assert.Contains(Player.Active<AudioSource>(), source => source.isPlaying && source.clip.name == "sceneMusicSurvival");
+		Assert.All(Player.Active<SurvivalObject>(), building => Assert.EndsWith("-survival", building.renderers[0].material.mainTexture.name));
+		var powerUps = (System.Collections.Generic.List<Obstacle>)typeof(ObstaclesController)
+			.GetProperty("Powerups", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ObstaclesController.Instance);
+		Assert.Equal(new[] { Obstacle.ObstacleType.Claw, Obstacle.ObstacleType.GoldenStaff }, powerUps.Select(p => p.Type).OrderBy(t => t));
+
+		runner.GodMode = true;
+		Player.Play("wait 60");
+		Assert.True(runner.Alcohol < 95);
+		Assert.Contains(string.Format("text Alcohol \"Alcohol: {0:0}%\"", runner.Alcohol), Player.Screen());
+		float alcohol = runner.Alcohol;
+		int bottles = StatsController.Instance.BottlesCount;
+		Player.Collect(1);
+		Assert.True(runner.Alcohol > alcohol - 5 * Time.deltaTime * 3000);
+		for (int frame = 0; frame < 3000 && !PersonController.stopped; frame++)
+		{
+			Player.Play("wait 1");
+		}
+		Assert.True(PersonController.stopped);
+		Assert.True(runner.Alcohol <= 0);
+	}
+
+	[Fact]
+	public void FreeVersionCallsTheAdsAtStartOnPauseAndEveryThirdGameOver()
+	{
+		string start = Player.Start();
+		Player.Tap("Play");
+		string run = Player.Tap("location-town") + Player.Play("wait 2");
+		Assert.Contains("[AppLovin] InitializeSdk", run);
+		Assert.Contains("[Chartboost] cacheInterstitial", run);
+		Assert.Contains("[Chartboost] showInterstitial", Player.Tap("pause"));
+
+		var overs = new System.Collections.Generic.List<string>();
+		Player.Tap("Resume");
+		for (int game = 0; game < 3; game++)
+		{
+			Player.Play("wait 110");
+			Player.WaitFor(Obstacle.ObstacleType.ArcLeft, 5);
+			overs.Add(Player.Play("wait 120"));
+			Player.Tap("Play again");
+		}
+		Assert.Equal(new[] { 1, 2, 1 }, overs.Select(o => o.Split(new[] { "showInterstitial" }, System.StringSplitOptions.None).Length - 1));
+		Assert.Contains("[AppLovin] ShowInterstitial", overs[2]);
+		Assert.DoesNotContain("[AppLovin] ShowInterstitial", overs[0] + overs[1]);
+
+		Player.Start("IsGameUpgradedToProVersion", "1");
+		Player.Tap("Play");
+		Assert.DoesNotContain("[", Player.Tap("location-town") + Player.Play("wait 2") + Player.Tap("pause"));
+	}
 }
