@@ -274,10 +274,9 @@ public class RunTests
 		Player.Play("wait 60");
 		Assert.True(runner.Alcohol < 95);
 		Assert.Contains(string.Format("text Alcohol \"Alcohol: {0:0}%\"", runner.Alcohol), Player.Screen());
-		float alcohol = runner.Alcohol;
-		int bottles = StatsController.Instance.BottlesCount;
+		float alcohol = runner.Alcohol, time = Time.time;
 		Player.Collect(1);
-		Assert.True(runner.Alcohol > alcohol - 5 * Time.deltaTime * 3000);
+		Assert.Equal(alcohol - runner.alcoholDecSpeed * (Time.time - time) + PersonController.BottleAlcohol, runner.Alcohol, 1);
 		for (int frame = 0; frame < 3000 && !PersonController.stopped; frame++)
 		{
 			Player.Play("wait 1");
