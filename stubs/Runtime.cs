@@ -53,8 +53,6 @@ namespace UnityEngine
 		static readonly List<Touch> next = new List<Touch>();
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static readonly Dictionary<string, float> nextAxes = new Dictionary<string, float>();
 		static readonly Gyroscope gyroscope = new Gyroscope();
 
 		/// <summary>Host: a touch that the next frame reports.</summary>
@@ -63,9 +61,6 @@ namespace UnityEngine
 		/// <summary>Host: a key that goes down in the next frame.</summary>
 		public static void PressKey(KeyCode key) { nextKeys.Add(key); }
 
-		/// <summary>Host: an axis value for the next frame.</summary>
-		public static void SetAxis(string name, float value) { nextAxes[name] = value; }
-
 		internal static void BeginFrame()
 		{
 			current = next.ToArray();
@@ -73,9 +68,6 @@ namespace UnityEngine
 			keys.Clear();
 			keys.UnionWith(nextKeys);
 			nextKeys.Clear();
-			axes.Clear();
-			foreach (var pair in nextAxes) axes[pair.Key] = pair.Value;
-			nextAxes.Clear();
 		}
 
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
@@ -85,17 +77,9 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 
-		public static float GetAxisRaw(string axisName)
-		{
-			float value;
-			return axes.TryGetValue(axisName, out value) ? Math.Sign(value) : 0;
-		}
-
-		public static float GetAxis(string axisName)
-		{
-			float value;
-			return axes.TryGetValue(axisName, out value) ? value : 0;
-		}
+		// A phone has no keyboard or joystick axes.
+		public static float GetAxisRaw(string axisName) { return 0; }
+		public static float GetAxis(string axisName) { return 0; }
 	}
 
 	public static class Screen
@@ -118,10 +102,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return !Application.isLoadingLevel; } }
-	}
+	public class AsyncOperation : YieldInstruction { }
 
 	public static class Application
 	{
