@@ -1,6 +1,9 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Plays the example's commands, as a player types them, and returns what it printed.
 static class Player
