@@ -83,7 +83,7 @@ static class Scenes
 		audio.AddComponent<AudioController>().listener = audio.AddComponent<AudioListener>();
 	}
 
-	static MenuScreen Screen(string name, string header, bool clouds = true)
+	static MenuScreen Menu(string name, string header, bool clouds = true)
 	{
 		var screen = Make(name).AddComponent<MenuScreen>();
 		screen.menuSkin = MenuSkin;
@@ -114,7 +114,7 @@ static class Scenes
 		var scene = Make("SelectModeScene").AddComponent<SelectModeSceneController>();
 		GUISkin options = Skin("options skin");
 
-		scene.mainMenu = Screen("Main Menu", "Gangnam Run");
+		scene.mainMenu = Menu("Main Menu", "Gangnam Run");
 		var main = scene.mainMenu.gameObject.AddComponent<MainMenuController>();
 		main.menuSkin = MenuSkin;
 		main.buttonsSize = new Vector2(120, 40);
@@ -123,7 +123,7 @@ static class Scenes
 		main.presentsTexture = Tex("presents");
 		main.presentsTextureWidth = 200;
 
-		scene.optionsMenu = Screen("Options", "Options");
+		scene.optionsMenu = Menu("Options", "Options");
 		var optionsMenu = scene.optionsMenu.gameObject.AddComponent<OptionsController>();
 		optionsMenu.menuSkin = MenuSkin;
 		optionsMenu.optionsMenuSkin = options;
@@ -132,7 +132,7 @@ static class Scenes
 		optionsMenu.sliderThumbSize = 20;
 		optionsMenu.backButtonRect = BackRect;
 
-		scene.statsMenu = Screen("Stats", "Stats");
+		scene.statsMenu = Menu("Stats", "Stats");
 		var stats = scene.statsMenu.gameObject.AddComponent<StatsMenuController>();
 		stats.menuSkin = MenuSkin;
 		stats.inGameSkin = InGameSkin;
@@ -144,7 +144,7 @@ static class Scenes
 		stats.totalTextPadding = new Vector2(120, 35);
 		stats.buttonBackRect = BackRect;
 
-		scene.storeMenu = Screen("Store", "Upgrades");
+		scene.storeMenu = Menu("Store", "Upgrades");
 		var store = scene.storeMenu.gameObject.AddComponent<StoreMenuController>();
 		store.menuSkin = MenuSkin;
 		store.inGameSkin = InGameSkin;
@@ -169,7 +169,7 @@ static class Scenes
 		store.bannerTexture = Tex("banner-upgrade-everything");
 		store.customGUIStyle = new GUIStyle { normal = { background = store.bannerTexture } };
 
-		scene.bottlesMenu = Screen("Coins", "Get Coins");
+		scene.bottlesMenu = Menu("Coins", "Get Coins");
 		var coins = scene.bottlesMenu.gameObject.AddComponent<BottlesMenuController>();
 		coins.menuSkin = MenuSkin;
 		coins.optionsSkin = options;
@@ -190,7 +190,7 @@ static class Scenes
 		coins.bannerRect = new Rect(110, 20, 80, 30);
 		coins.customGUIStyle = new GUIStyle { normal = { background = Tex("banner-coins") } };
 
-		scene.locationMenu = Screen("Locations", "Locations");
+		scene.locationMenu = Menu("Locations", "Locations");
 		var locations = scene.locationMenu.gameObject.AddComponent<LocationMenuController>();
 		locations.locationsTextures = new List<Texture2D> { Tex("location-town"), Tex("location-hard-mode") };
 		locations.locationsSize = new Vector2(200, 220);
@@ -490,7 +490,7 @@ static class Scenes
 
 		var uiController = ui.AddComponent<UIController>();
 		uiController.inGameMenu = inGame.transform;
-		uiController.pausedMenu = Screen("PauseMenu", "Paused", false).transform;
+		uiController.pausedMenu = Menu("PauseMenu", "Paused", false).transform;
 		uiController.pausedMenu.parent = ui.transform;
 		uiController.deathScreenMenu = Make("DeathScreen", ui.transform).transform;
 		uiController.alcoholBar = new UIController.ProgressBar
