@@ -121,10 +121,11 @@ public static class Host
 	{
 		PersonController runner = PersonController.Instance;
 		Transform person = runner.Person;
-		Out.WriteLine("runner: stripe {0}, height {1:0.0}, {2}, lives {3}, distance {4} m, {5}{6}",
+		Out.WriteLine("runner: stripe {0}, height {1:0.0}, {2}, lives {3}, distance {4} m, {5}{6}{7}",
 			runner.CurrentStripe, person.position.y, runner.Character.FindChild("Holder").GetChild(0).name.Replace("(Clone)", ""),
 			PersonController.Lives, StatsController.Instance.Distance, BuildingsController.CurrentEnvironment.Type,
-			GameController.IsPaused ? ", paused" : PersonController.stopped ? ", fallen" : "");
+			GameController.IsPaused ? ", paused" : PersonController.stopped ? ", fallen" : "",
+			runner.CharacterRenderer.enabled ? "" : ", not drawn");
 		var ahead = new List<string>();
 		foreach (Obstacle obstacle in ObstaclesController.Instance.generatedObstacles.Where(o => o.gameObject.active))
 		{

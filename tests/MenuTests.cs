@@ -133,7 +133,7 @@ public class MenuTests
 		Assert.Contains("unpaid", Player.Tap("Get 7500 coins"));
 		Assert.Equal(1600, StatsController.Instance.TotalBottles);
 		InAppBilling.AnswerPaidInTest(true);
-		Player.Tap("Get 7500 coins");
+		Player.Tap("Buy");
 		InAppBilling.AnswerPaidInTest(false);
 		Assert.Equal(9100, StatsController.Instance.TotalBottles);
 		Assert.Contains("label \"Get 7500 coins\"", Player.Screen());

@@ -45,7 +45,7 @@ public class RunTests
 	[Fact]
 	public void RoadCurvesAndStraightensRecyclesItsPartsAndChangesTheEnvironmentAfterItsLength()
 	{
-		Player.StartRun("Tutorial", "0");
+		Player.StartRun();
 		PersonController.Instance.GodMode = true;
 		var indexes = new System.Collections.Generic.Dictionary<TerrainPart, int>();
 		bool reused = false, curved = false, straight = false;
@@ -63,8 +63,10 @@ public class RunTests
 		Assert.NotEqual(BuildingsController.Environment.EnvironmentType.Town, BuildingsController.CurrentEnvironment.Type);
 		Assert.True(reused && curved && straight);
 		Assert.True(TerrainController.Instance.FirstPart.IndexNumber > 300);
+		int switched = TerrainController.Instance.LastPart.IndexNumber;
 		Player.Play("wait 300");
 		Assert.Contains(Player.Active<Building>(), b => b.gameObject.active && b.buildingType != Building.BuildingType.BackgroundLeft);
+		Assert.Contains(ObstaclesController.Instance.generatedObstacles, o => Obstacle.IsObstacleType(o.Type) && o.IndexNumber > switched);
 	}
 
 	// The obstacles and items put on the road until the condition holds, with the part each stood on.
@@ -181,11 +183,25 @@ public class RunTests
 	{
 		Player.StartRun("HoverBoardIsBought", "1", "TotalDistance", "995", "Multiplier", "30");
 		Assert.Equal(2, PersonController.Lives);
+		Renderer body = PersonController.Instance.CharacterRenderer;
 		while (StatsController.Instance.Score <= 1000)
 		{
 			Player.Play("wait 1");
+			Assert.True(body.enabled);
 		}
 		Assert.Contains("NewHighscore<new-highscore>", Player.Play("wait 30", "show"));
+		while (PersonController.Lives == 2)
+		{
+			Player.Play("wait 1");
+		}
+		body = PersonController.Instance.CharacterRenderer;
+		bool blinked = false;
+		for (int frame = 0; frame < 15; frame++)
+		{
+			Player.Play("wait 1");
+			blinked |= !body.enabled;
+		}
+		Assert.True(blinked);
 		Player.WaitFor(Obstacle.ObstacleType.ArcMiddle, 60);
 		Assert.Equal(1, PersonController.Lives);
 		Assert.False(PersonController.stopped);
@@ -194,6 +210,7 @@ public class RunTests
 		Player.Play("wait 10");
 		Assert.True(PersonController.stopped);
 		Player.Play("wait 100");
+		Assert.True(body.enabled);
 		StatsController stats = StatsController.Instance;
 		string death = Player.Screen();
 		Assert.Contains("button \"Play again\"", death);

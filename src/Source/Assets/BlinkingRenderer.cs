@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Shows and hides the renderers below it, once each period.
+// Shows and hides the renderers below it, once each period, while it is enabled; shows them whole when disabled.
 public class BlinkingRenderer : MonoBehaviour
 {
     public float period;
@@ -8,6 +8,11 @@ public class BlinkingRenderer : MonoBehaviour
     void Update()
     {
         SetVisible(transform, Time.time % period < period / 2);
+    }
+
+    void OnDisable()
+    {
+        SetVisible(transform, true);
     }
 
     private static void SetVisible(Transform target, bool visible)

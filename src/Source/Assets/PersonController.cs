@@ -409,6 +409,7 @@ public class PersonController : MonoBehaviour
 
         blink = Character.FindChild("Holder").gameObject.AddComponent<BlinkingRenderer>();
         blink.period = 0.5f;
+        blink.enabled = false;
 
         followingCameraStartPos = followingCamera.transform.localPosition;
         followingCameraStartRot = followingCamera.transform.localRotation.eulerAngles;
@@ -1140,6 +1141,7 @@ public class PersonController : MonoBehaviour
         alcoholIsOver = false;
 
         ShowRebirthEffect();
+        blink.enabled = true;
 
         Waiter waiter = gameObject.AddComponent<Waiter>();
 
@@ -1147,6 +1149,7 @@ public class PersonController : MonoBehaviour
         waiter.OnEnd += () =>
         {
             rebirth = false;
+            blink.enabled = false;
         };
     }
 

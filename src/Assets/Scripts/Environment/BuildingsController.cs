@@ -157,7 +157,7 @@ public class BuildingsController : MonoBehaviour
         int startPart = (first ? 0 : TerrainController.Instance.LastPart.IndexNumber)
             + ObstaclesController.Instance.startAtPart;
 
-        if (GameController.IsTutorial && !GameController.IsSurvival)
+        if (first && GameController.IsTutorial && !GameController.IsSurvival)
         {
             occupiedParts.AddRange(ObstaclesController.Instance.PlanTutorialObstacles());
             occupiedParts.AddRange(ObstaclesController.Instance.PlanObstacles

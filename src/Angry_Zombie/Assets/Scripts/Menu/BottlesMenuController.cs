@@ -346,14 +346,16 @@ public class BottlesMenuController : MonoBehaviour
 			buttonStyle.font = ButtonNameFont;
 			buttonStyle.padding.top = 2;
 
+			bool buyClicked = false;
 			if (GUI.Button(Tools.ScaledRect(info.buyButtonRect.x,info.buyButtonRect.y+padding,info.buyButtonRect.width,info.buyButtonRect.height,false,false),"Buy", buttonStyle))
 			{
 				Debug.Log("Buy button '" + Name + "' clicked");
+				buyClicked = true;
 			}
 
             GUIStyle backgroundStyle = new GUIStyle();
             backgroundStyle.normal.background = ButtonBackground;
-            if (AudioController.ButtonSound(Tools.ScaledRect(info.backgroundRect.x, info.backgroundRect.y + padding, info.backgroundRect.width, info.backgroundRect.height, true, false), string.Empty, backgroundStyle))
+            if (AudioController.ButtonSound(Tools.ScaledRect(info.backgroundRect.x, info.backgroundRect.y + padding, info.backgroundRect.width, info.backgroundRect.height, true, false), string.Empty, backgroundStyle) || buyClicked)
             {
                 if (handleTap)
                 {
