@@ -1,6 +1,6 @@
 // The host's part of Unity for Gangnam Run: starts the player at the menu scene, runs frames, turns the commands a
 // player types into touches, clicks and keys, and prints what the screen shows.
-//   dotnet run --project example [-- --prefs FILE] [--seed N]
+//   dotnet run --project example [-- --prefs FILE] [--seed N] [--platform NAME]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,9 +16,10 @@ public static class Host
 
 	public static TextWriter Out = Console.Out;
 
-	/// <summary>Starts the player as a new process would: fresh static state, the prefs file, the seed, level 0.</summary>
-	public static void Start(string prefsPath, int seed)
+	/// <summary>Starts the player as a new process would: fresh static state, the prefs file, the seed, the platform, level 0.</summary>
+	public static void Start(string prefsPath, int seed, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 	{
+		Application.platform = platform;
 		var fields = typeof(GameController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 			.Where(f => !f.IsInitOnly && !f.IsLiteral);
@@ -144,12 +145,14 @@ public static class Host
 	{
 		string prefs = "gangnamrun.prefs";
 		int seed = Environment.TickCount;
+		RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
 			if (args[i] == "--prefs") prefs = args[i + 1];
 			else if (args[i] == "--seed") seed = int.Parse(args[i + 1]);
+			else if (args[i] == "--platform") platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[i + 1]);
 		}
-		Start(prefs, seed);
+		Start(prefs, seed, platform);
 		Out.WriteLine("Gangnam Run. " + Help);
 		string line;
 		while ((line = Console.ReadLine()) != null && Command(line))

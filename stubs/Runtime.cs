@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): time, input (touches as a phone gives them, keys, axes), screen,
+// Stand-in for the Unity engine (UnityEngine.dll): time, input (touches as a phone gives them, keys, the arrow keys' axes), screen,
 // application and level loading, console logging, Resources, PlayerPrefs (kept in a file as on a device) and
 // render settings. The host feeds input and resolution through the same classes. Not Unity's code.
 using System;
@@ -77,9 +77,21 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 
-		// A phone has no keyboard or joystick axes.
-		public static float GetAxisRaw(string axisName) { return 0; }
-		public static float GetAxis(string axisName) { return 0; }
+		// Unity's default "Horizontal" and "Vertical" axes: the arrow keys down this frame, -1, 0 or 1. Other axes
+		// (a joystick's, a phone's) stay at 0.
+		public static float GetAxisRaw(string axisName)
+		{
+			if (axisName == "Horizontal") return Axis(KeyCode.LeftArrow, KeyCode.RightArrow);
+			if (axisName == "Vertical") return Axis(KeyCode.DownArrow, KeyCode.UpArrow);
+			return 0;
+		}
+
+		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
+
+		static float Axis(KeyCode negative, KeyCode positive)
+		{
+			return (keys.Contains(positive) ? 1 : 0) - (keys.Contains(negative) ? 1 : 0);
+		}
 	}
 
 	public static class Screen

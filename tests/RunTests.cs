@@ -40,6 +40,11 @@ public class RunTests
 		Assert.Equal(1, PersonController.Lives);
 		Assert.False(PersonController.stopped);
 		Assert.True(StatsController.Instance.Distance > 232);
+
+		// In the editor the arrow keys steer and swipes are not read.
+		Application.platform = RuntimePlatform.WindowsEditor;
+		Player.Play("key LeftArrow", "wait 15", "swipe right", "wait 15");
+		Assert.Equal(-1, PersonController.Instance.CurrentStripe);
 	}
 
 	[Fact]
@@ -232,6 +237,22 @@ public class RunTests
 		Player.Play("wait 2");
 		Assert.Equal(0, Application.loadedLevel);
 		Assert.Contains("button \"Play\"", Player.Screen());
+	}
+
+	[Fact]
+	public void GameOverOnTheIPhoneReportsTheDeathScreensScoreToTheLeaderboard()
+	{
+		Player.StartRun();
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		System.IO.TextWriter stderr = System.Console.Error;
+		var debug = new System.IO.StringWriter();
+		System.Console.SetError(debug);
+		Player.Play("wait 700");
+		System.Console.SetError(stderr);
+		long score = StatsController.Instance.Score;
+		Assert.Contains(string.Format("label \"{0:N0}\"", score), Player.Screen());
+		Assert.Contains("Reporting score " + score + " on leaderboard", debug.ToString());
+		Assert.Contains("Reported score successfully", debug.ToString());
 	}
 
 	[Fact]
