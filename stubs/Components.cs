@@ -377,9 +377,6 @@ namespace UnityEngine
 	{
 		public List<AnimationState> states = new List<AnimationState>();
 
-		/// <summary>The clip last played or faded in.</summary>
-		public string playing;
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			states.Add(new AnimationState { name = newName, length = clip.length });
@@ -392,9 +389,7 @@ namespace UnityEngine
 			if (this[animation] == null)
 			{
 				Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!");
-				return;
 			}
-			playing = animation;
 		}
 	}
 
@@ -420,10 +415,8 @@ namespace UnityEngine
 	{
 		public bool enableEmission = true;
 
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class GUIElement : Behaviour { }

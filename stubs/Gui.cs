@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, UpperRight, MiddleLeft, MiddleCenter, MiddleRight }
 
 	[Serializable]
 	public class GUIStyleState
@@ -158,7 +158,6 @@ namespace UnityEngine
 			return Clicked(position);
 		}
 
-		public static void Label(Rect position, string text) { Draw("label", position, text, null, null); }
 		public static void Label(Rect position, string text, GUIStyle style) { Draw("label", position, text, null, style); }
 		public static void Label(Rect position, Texture image, GUIStyle style) { Draw("label", position, "", image, null); }
 		public static void DrawTexture(Rect position, Texture image) { Draw("texture", position, "", image, null); }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): time, input (touches as a phone gives them, keys, the arrow keys' axes), screen,
 // application and level loading, console logging, Resources, PlayerPrefs (kept in a file as on a device) and
-// render settings. The host feeds input and resolution through the same classes. Not Unity's code.
+// render settings. The host feeds input through the same classes. Not Unity's code.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,7 +26,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch
 	{
@@ -103,12 +103,6 @@ namespace UnityEngine
 		{
 			width = 640;
 			height = 960;
-		}
-
-		public static void SetResolution(int w, int h, bool fullscreen)
-		{
-			width = w;
-			height = h;
 		}
 	}
 
@@ -198,8 +192,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { values[key] = value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { values[key] = value.ToString("R", CultureInfo.InvariantCulture); }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteAll() { values.Clear(); }
 
 		public static void Save()
 		{

@@ -12,7 +12,6 @@ namespace UnityEngine.SocialPlatforms
 		string userName { get; }
 		string id { get; }
 		bool underage { get; }
-		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
 
@@ -44,11 +43,9 @@ namespace UnityEngine
 			public string userName { get { return Environment.UserName; } }
 			public string id { get { return "local"; } }
 			public bool underage { get { return false; } }
-			public bool authenticated { get; private set; }
 
 			public void Authenticate(Action<bool> callback)
 			{
-				authenticated = true;
 				callback(true);
 			}
 		}

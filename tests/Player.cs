@@ -14,6 +14,8 @@ static class Player
 		// The prefs file as a device keeps it: a key and a value a line.
 		string file = Path.GetTempFileName();
 		File.WriteAllLines(file, Enumerable.Range(0, prefs.Length / 2).Select(i => prefs[2 * i] + "\t" + prefs[2 * i + 1]));
+		// Each test's achievement checks see only the reports of its own run.
+		Social.Achievements.Clear();
 		Host.Start(file, 1);
 		return Host.Out.ToString();
 	}

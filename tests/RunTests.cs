@@ -326,7 +326,7 @@ public class RunTests
 	[Fact]
 	public void FreeVersionCallsTheAdsAtStartOnPauseAndEveryThirdGameOver()
 	{
-		string start = Player.Start();
+		Player.Start();
 		Player.Tap("Play");
 		string run = Player.Tap("location-town") + Player.Play("wait 2");
 		Assert.Contains("[AppLovin] InitializeSdk", run);

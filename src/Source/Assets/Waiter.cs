@@ -22,7 +22,6 @@ public class Waiter : MonoBehaviour
                 OnEnd();
             }
             Destroy(this);
-            enabled = false;
         }
     }
 }
