@@ -100,10 +100,14 @@ public class MenuTests
 		Player.Start("TotalBottles", "80000");
 		Player.Tap("Upgrades");
 		Player.Play("swipe up", "swipe up", "swipe up", "swipe up", "swipe up", "swipe up", "wait 10");
+		Rect buy = Player.Control("Buy", 0).Rect;
 		Player.Tap("Buy", 0);
 		Assert.Equal((int)PersonController.PlayerVehicle.HoverBoard, PlayerPrefs.GetInt("PlayerVehicle"));
 		Assert.True(StoreMenuController.IsVehicleBought(PersonController.PlayerVehicle.HoverBoard));
 		Assert.Contains("label \"Active\"", Player.Screen());
+		// Its buy area, tapped again, takes no more coins.
+		Player.Play(string.Format("click {0} {1}", (int)(buy.x + buy.width / 2), (int)(buy.y + buy.height / 2)));
+		Assert.Equal(55000, StatsController.Instance.TotalBottles);
 
 		Player.Tap("Buy", 2);
 		Assert.Equal(1, PlayerPrefs.GetInt("SurvivalModeIsBought"));

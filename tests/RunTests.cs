@@ -186,7 +186,7 @@ public class RunTests
 	[Fact]
 	public void CrashCostsALifeAndTheLastOneEndsTheRunWithStatsAchievementsAndTheDeathScreen()
 	{
-		Player.StartRun("HoverBoardIsBought", "1", "TotalDistance", "995", "Multiplier", "30");
+		Player.StartRun("HoverBoardIsBought", "1", "TotalDistance", "995", "Multiplier", "100");
 		Assert.Equal(2, PersonController.Lives);
 		Renderer body = PersonController.Instance.CharacterRenderer;
 		while (StatsController.Instance.Score <= 1000)
@@ -226,7 +226,10 @@ public class RunTests
 		Assert.Equal(1, PlayerPrefs.GetInt("TotalGames"));
 		Assert.Equal(995 + stats.Distance, PlayerPrefs.GetInt("TotalDistance"));
 		Assert.True(Social.Achievements.ContainsKey(AchievementsController.Fly1000MetersId));
-		Assert.Equal(31, PlayerPrefs.GetInt("Multiplier"));
+		// A score of a few thousand is a tenth of the first score achievement's.
+		Assert.InRange(stats.Score, 5000, 49999);
+		Assert.False(Social.Achievements.ContainsKey(AchievementsController.Score50000PointsId));
+		Assert.Equal(101, PlayerPrefs.GetInt("Multiplier"));
 
 		Player.Tap("twitter-button");
 		Player.Tap("facebook-button");

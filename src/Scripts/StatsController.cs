@@ -26,7 +26,7 @@ public class StatsController : MonoBehaviour
 		Score750000,
 		Score1000000,
 	}
-	public static readonly int[] NumScoreForAchievement = {5000,10000,25000,50000,75000,1000000, 10000000,30000000};
+	public static readonly int[] NumScoreForAchievement = {50000,100000,250000,500000,750000,1000000, 10000000,30000000};
 
 	public int BottlesCount { get; private set; }
 

@@ -226,7 +226,7 @@ public class StoreMenuController : MonoBehaviour
             buyButtonTheme.font = ButtonNameFont;
             buyButtonTheme.padding.top = 2;
             
-            if (AudioController.ButtonSound(Tools.ScaledRect(scaledButtonInfo.buyButtonRect.x, scaledButtonInfo.buyButtonRect.y + padding, scaledButtonInfo.buyButtonRect.width, scaledButtonInfo.buyButtonRect.height), string.Empty, buyButtonTheme))
+            if (!IsBought && AudioController.ButtonSound(Tools.ScaledRect(scaledButtonInfo.buyButtonRect.x, scaledButtonInfo.buyButtonRect.y + padding, scaledButtonInfo.buyButtonRect.width, scaledButtonInfo.buyButtonRect.height), string.Empty, buyButtonTheme))
             {
                 Debug.Log("Buy button '" + Name + "' clicked");
                 if (OnBuyButtonClicked != null)
