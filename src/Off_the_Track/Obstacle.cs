@@ -142,7 +142,6 @@ public class Obstacle : MonoBehaviour {
 	
 	public void InitObstacle(object initObject) {
 
-		var pos = transform;
 
 
 		float posX = Stripe * PersonController.Instance.stripeWidth;
@@ -154,12 +153,12 @@ public class Obstacle : MonoBehaviour {
 			current = 0;
 		}
 		else {
-			var target = base.transform.parent.InverseTransformPoint(PersonController.Instance.StationaryPosition);
+			var target = transform.parent.InverseTransformPoint(PersonController.Instance.StationaryPosition);
 			current = target.y;
 		}
 
 
-		pos.localPosition = new Vector3(posX, posY + current, 0f);
+		transform.localPosition = new Vector3(posX, posY + current, 0f);
 		transform.localRotation = Quaternion.identity;
 		
 		switch (Type) {
@@ -192,14 +191,14 @@ public class Obstacle : MonoBehaviour {
 
 		case ObstacleType.DragonRight:
 			var drObst = GetComponent<DragonController>();
-			base.transform.localPosition = new Vector3(drObst.acrossStartX, base.transform.localPosition.y, base.transform.localPosition.z);
+			transform.localPosition = new Vector3(drObst.acrossStartX, transform.localPosition.y, transform.localPosition.z);
 			GetComponent<ConstantMotion>().enabled = false;
 			GetComponent<ConstantMotion>().position = new Vector3(-DragonAsideDefaultMovingSpeed, 0, 0) * PersonController.Instance.ForwardMovingSpeed / PersonController.Instance.forwardMinMovingSpeed;
 			break;
 			
 		case ObstacleType.DragonLeft:
 			var dlObst = GetComponent<DragonController>();
-			base.transform.localPosition = new Vector3(dlObst.acrossStartX, base.transform.localPosition.y, base.transform.localPosition.z);
+			transform.localPosition = new Vector3(dlObst.acrossStartX, transform.localPosition.y, transform.localPosition.z);
 			
 			GetComponent<ConstantMotion>().enabled = false;
 			GetComponent<ConstantMotion>().position = new Vector3(DragonAsideDefaultMovingSpeed, 0, 0) * PersonController.Instance.ForwardMovingSpeed / PersonController.Instance.forwardMinMovingSpeed;
@@ -227,7 +226,7 @@ public class Obstacle : MonoBehaviour {
 			index = (int)indexObj;
 		}
 		
-		base.transform.localPosition = new Vector3(index * 9.5f, base.transform.localPosition.y, base.transform.localPosition.z);
+		transform.localPosition = new Vector3(index * 9.5f, transform.localPosition.y, transform.localPosition.z);
 		return index;
 	}
 }

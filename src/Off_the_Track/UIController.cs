@@ -254,12 +254,12 @@ public class UIController : MonoBehaviour {
 		
 		diffY += buttonsPaddingY;
 		if (AudioController.ButtonSound(Tools.ScaledRect(pauseButtonsPos.x, pauseButtonsPos.y + diffY, buttonsSize.x, buttonsSize.y), "New Game", buttonStyle)) {
-			if (handleTap) ((MenuScreen)pausedMenu.GetComponent<MenuScreen>()).ShowDialog("Wise Decision?", "Are you sure you want to start a new game?\nYour progress would be lost.", MenuScreen.DialogInfo.DialogButtonsType.YesNo, delegate { GameController.Instance.Reset(1);}, null, null);
+			if (handleTap) pausedMenu.GetComponent<MenuScreen>().ShowDialog("Wise Decision?", "Are you sure you want to start a new game?\nYour progress would be lost.", MenuScreen.DialogInfo.DialogButtonsType.YesNo, delegate { GameController.Instance.Reset(1);}, null, null);
 		} 
 		
 		diffY += buttonsPaddingY;
 		if (AudioController.ButtonSound(Tools.ScaledRect(pauseButtonsPos.x, pauseButtonsPos.y + diffY, buttonsSize.x, buttonsSize.y), "Main Menu", buttonStyle)) {
-			if (handleTap) ((MenuScreen)pausedMenu.GetComponent<MenuScreen>()).ShowDialog("Wise Decision?", "Are you sure you want to return to menu?\nYour progress would be lost.", MenuScreen.DialogInfo.DialogButtonsType.YesNo, delegate { GameController.Instance.Reset(0);}, null, null);
+			if (handleTap) pausedMenu.GetComponent<MenuScreen>().ShowDialog("Wise Decision?", "Are you sure you want to return to menu?\nYour progress would be lost.", MenuScreen.DialogInfo.DialogButtonsType.YesNo, delegate { GameController.Instance.Reset(0);}, null, null);
 		} 
 		
 		GUIStyle leftTextStyle = new GUIStyle {

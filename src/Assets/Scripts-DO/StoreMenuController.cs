@@ -450,7 +450,7 @@ public class StoreMenuController : MonoBehaviour
     {   
         float buttonYPos = 0f;        
 
-        GUI.BeginGroup(new Rect(0f, Tools.ScaleScalar(buttonYPos), (float)Screen.width, (float)Screen.height));
+        GUI.BeginGroup(new Rect(0f, Tools.ScaleScalar(buttonYPos), Screen.width, Screen.height));
         MenuScreen.ButtonsSeriesInfo buttonsSeries = new MenuScreen.ButtonsSeriesInfo
                                                                     {
                                                                         buttonsPadding = new Rect(0f, 0f, 0f, buttonsPadding),
@@ -470,7 +470,7 @@ public class StoreMenuController : MonoBehaviour
                                                   handleTap);
         GUI.EndGroup();
 
-        GUI.BeginGroup(new Rect(0f, Tools.ScaleScalar(buttonYPos), (float)Screen.width, (float)Screen.height));
+        GUI.BeginGroup(new Rect(0f, Tools.ScaleScalar(buttonYPos), Screen.width, Screen.height));
         buttonYPos += GetComponent<MenuScreen>()
                             .DisplayButtonsSeries("Lives",
                                 StoreButton.Instance.GetButtonsById(new List<string>(){    
@@ -483,7 +483,7 @@ public class StoreMenuController : MonoBehaviour
                                 handleTap);
         GUI.EndGroup();    
 
-        GUI.BeginGroup(new Rect(0f, Tools.ScaleScalar(buttonYPos), (float)Screen.width, (float)Screen.height));
+        GUI.BeginGroup(new Rect(0f, Tools.ScaleScalar(buttonYPos), Screen.width, Screen.height));
         buttonYPos += GetComponent<MenuScreen>()
                             .DisplayButtonsSeries("Unlock Levels",
                                 StoreButton.Instance.GetButtonsById(new List<string>(){                                                                                    

@@ -100,7 +100,7 @@ public class ObjectsPool : MonoBehaviour {
         int type = GetObjectIndex(obj);
         if (type < 0)
         {
-            Debug.LogWarning(string.Format("PUSH. No such object in pool: {0}", obj.name.ToString()));
+            Debug.LogWarning(string.Format("PUSH. No such object in pool: {0}", obj.name));
             return null;
         }
 
@@ -114,7 +114,7 @@ public class ObjectsPool : MonoBehaviour {
 
         if (result == null)
         {
-            Debug.LogWarning(string.Format("PUSH. Not enought pulled objects in pool: {0}", obj.name.ToString()));
+            Debug.LogWarning(string.Format("PUSH. Not enought pulled objects in pool: {0}", obj.name));
             return null;
         }
 
@@ -153,7 +153,7 @@ public class ObjectsPool : MonoBehaviour {
         var result = GetPoolObject(obj);
         if (result == null)
         {
-            Debug.LogWarning(string.Format("PULL. No such object in pool: {0}", obj.name.ToString()));
+            Debug.LogWarning(string.Format("PULL. No such object in pool: {0}", obj.name));
             return;
         }
 

@@ -1157,7 +1157,7 @@ public class PersonController : MonoBehaviour
     {
         Vector3 relativePos = Character.FindChild("SpecialEffects").localPosition;
         float relativeYPosition = transform.InverseTransformPoint(TerrainController.Instance.transform.position).y;
-        Transform effect = ((Transform)Object.Instantiate(specialEffects.RebirthEffect));
+        Transform effect = (Transform)Object.Instantiate(specialEffects.RebirthEffect);
         effect.parent = Character;
         effect.rotation = Quaternion.identity;
         effect.localPosition = new Vector3(relativePos.x, relativeYPosition, relativePos.z);

@@ -90,16 +90,16 @@ public class ObstaclesController : MonoBehaviour
         {
             switch (Type)
             {
-                case ((Obstacle.ObstacleType.Arc)):
+                case Obstacle.ObstacleType.Arc:
                     FreeStripes = new List<int>() { UnityEngine.Random.Range(-1, 2)};
                     break;
-                case ((Obstacle.ObstacleType.ArcMiddle)):
+                case Obstacle.ObstacleType.ArcMiddle:
                     FreeStripes = new List<int>() { 0 };
                     break;
-                case ((Obstacle.ObstacleType.ArcLeft)):
+                case Obstacle.ObstacleType.ArcLeft:
                     FreeStripes = new List<int>() { -1 };
                     break;
-                case ((Obstacle.ObstacleType.ArcRight)):
+                case Obstacle.ObstacleType.ArcRight:
                     FreeStripes = new List<int>() { 1 };
                     break;
             }
@@ -315,7 +315,7 @@ public class ObstaclesController : MonoBehaviour
             var generated = Tools.IntFromProbabilities(frequencies);
             var obstacle = obstacleCandidates[generated];
             var obstacleStripe = (int)obstacle.Width == 0 ? UnityEngine.Random.Range(-1, 2) : 0;
-            var obstacleHeight = (float)(obstacle.Position == Obstacle.ObstaclePosition.CharacterLevel? PersonController.Instance.StationaryPosition.y : TerrainController.Instance.transform.position.y);
+            var obstacleHeight = obstacle.Position == Obstacle.ObstaclePosition.CharacterLevel? PersonController.Instance.StationaryPosition.y : TerrainController.Instance.transform.position.y;
 
 
 
@@ -476,7 +476,7 @@ public class ObstaclesController : MonoBehaviour
                                 Mathf.Abs(res[res.Count - j - 1].IndexNumber - res[res.Count - j - 2].IndexNumber) != period)
                                 break;
                             res[res.Count - j - 1].Stripe = alcoholInfo.Stripe +
-                                                            ((currentStripe > alcoholInfo.Stripe ? 1 : -1)*((j + 1)/(float)2));
+                                                            ((currentStripe > alcoholInfo.Stripe ? 1 : -1)*((j + 1)/2f));
                         }
                         currentStripe = alcoholInfo.Stripe;
                     }

@@ -23,7 +23,7 @@ public class AudioController : MonoBehaviour
 		IsMusicEnabled = true;
         musicSource = listener.gameObject.AddComponent<AudioSource>();
 		musicSource.loop = true;
-		source = Instance.gameObject.AddComponent<AudioSource>();;
+		source = Instance.gameObject.AddComponent<AudioSource>();
         LoadVolumes();
     }
 	

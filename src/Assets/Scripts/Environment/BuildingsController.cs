@@ -207,8 +207,7 @@ public class BuildingsController : MonoBehaviour
     /// </summary>
     static Vector3 GetBuildingSize(Building building)
     {
-        Vector3 buildingSize = Tools.GetScaledMeshSize(building.gameObject);
-        return buildingSize;
+        return Tools.GetScaledMeshSize(building.gameObject);
     }
 
     /// <summary>
@@ -375,7 +374,7 @@ public class BuildingsController : MonoBehaviour
 
     static Building GenerateBuilding(Transform parent, Building building, Vector3 localPos, Vector3 rotate)
     {
-        Transform obj = (Transform)ObjectsPool.Push(building.transform);
+        Transform obj = ObjectsPool.Push(building.transform);
         obj.parent = parent;
         obj.localRotation = Quaternion.identity;
         obj.localPosition = localPos;

@@ -340,7 +340,7 @@ public class BottlesMenuController : MonoBehaviour
         {
             GUI.skin = MenuSkin;
 
-            var info = IsChecked ? (BottlesButtonInfo)Info : (BottlesButtonInfo)Info;
+            var info = (BottlesButtonInfo)Info;
 
 			GUIStyle buttonStyle = new GUIStyle (OptionsSkin.button);
 			buttonStyle.font = ButtonNameFont;

@@ -88,7 +88,7 @@ public class MainMenuController : MonoBehaviour
             authenticationUser();
         }
 
-        var t = (Component)MenuScreen.CreateGuiTexture("PresentsTexture", transform, new Vector3(0.5f, 0.85f, 0.5f), presentsTexture, Tools.ScaledRect(-presentsTextureWidth / 2, -presentsTextureWidth * presentsTexture.height / presentsTexture.width / 2, presentsTextureWidth, presentsTextureWidth * presentsTexture.height / presentsTexture.width, false, false, true));
+        var t = MenuScreen.CreateGuiTexture("PresentsTexture", transform, new Vector3(0.5f, 0.85f, 0.5f), presentsTexture, Tools.ScaledRect(-presentsTextureWidth / 2, -presentsTextureWidth * presentsTexture.height / presentsTexture.width / 2, presentsTextureWidth, presentsTextureWidth * presentsTexture.height / presentsTexture.width, false, false, true));
         t.transform.localScale = new Vector3(0, 0, 1);
     }
 
