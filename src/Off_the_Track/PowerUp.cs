@@ -98,7 +98,7 @@ public class PowerUp : MonoBehaviour {
 	}
 	
 	public static void SetPowerUpDurationTimeForPowerUpType(PowerUpType type, int level) {
-		if (level <= 5) {
+		if (level <= StoreMenuController.MaxPowerUpLevel) {
 			PlayerPrefs.SetFloat(type + PowerUpDurationPrefix, DurationArray[(int)type, level]);
 		}
 	}

@@ -104,14 +104,14 @@ public class GameController : MonoBehaviour
 
         StartTime = Time.time;
 
-        AudioController.PlayMusic(Mode == 0 ? sceneMusicNormal : sceneMusicSurvival);
+        AudioController.PlayMusic(Mode == GameMode.Normal ? sceneMusicNormal : sceneMusicSurvival);
 
         bool camera = PlayerPrefs.GetInt("Camera", 0) == 1;
         PersonController.PersonView = camera ? PersonController.ViewType.FirstPerson : PersonController.ViewType.ThirdPerson;
 
         UIController.Instance.SetUiType(UIController.UIType.InGame);
 
-        RenderSettings.skybox = Mode == 0 ? normalSkybox : survivalSkybox;
+        RenderSettings.skybox = Mode == GameMode.Normal ? normalSkybox : survivalSkybox;
 
         ObjectsPool.Instance.Restart();
 

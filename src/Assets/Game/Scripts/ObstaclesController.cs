@@ -314,7 +314,7 @@ public class ObstaclesController : MonoBehaviour
             var frequencies = obstacleCandidates.Select(obstacle => obstacle.Frequency).ToArray();
             var generated = Tools.IntFromProbabilities(frequencies);
             var obstacle = obstacleCandidates[generated];
-            var obstacleStripe = (int)obstacle.Width == 0 ? UnityEngine.Random.Range(-1, 2) : 0;
+            var obstacleStripe = obstacle.Width == Obstacle.ObstacleWidth.OneStripe ? UnityEngine.Random.Range(-1, 2) : 0;
             var obstacleHeight = obstacle.Position == Obstacle.ObstaclePosition.CharacterLevel? PersonController.Instance.StationaryPosition.y : TerrainController.Instance.transform.position.y;
 
 

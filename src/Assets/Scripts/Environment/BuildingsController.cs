@@ -161,7 +161,7 @@ public class BuildingsController : MonoBehaviour
         {
             occupiedParts.AddRange(ObstaclesController.Instance.PlanTutorialObstacles());
             occupiedParts.AddRange(ObstaclesController.Instance.PlanObstacles
-                (period - 330, startPart + 330, type));
+                (period - ObstaclesController.TutorialLength, startPart + ObstaclesController.TutorialLength, type));
         }
         else
         {
