@@ -57,7 +57,7 @@ public class OptionsController : MonoBehaviour {
 		var labelStyle = new GUIStyle();
 		labelStyle.font = menuSkin.font;
 		labelStyle.alignment = TextAnchor.UpperRight;
-		labelStyle.normal.textColor = new Color(1f, 0.92156863f, 0.101960786f);
+		labelStyle.normal.textColor = new Color(255/255f, 235/255f, 26/255f);
 		
 		var optionStyle = new GUIStyle();
 		optionStyle.font = menuSkin.font;

@@ -100,7 +100,7 @@ public class MenuScreen : MonoBehaviour {
     private Vector2 scrollTouchStartPos;
 
     private float arrowX;
-    private float arrowY = MoveDelta * 0.65f;
+    private float arrowY = 65f;
     private float arrowDelta = 1f;
     private float arrowUpDown = 1f;
 
@@ -141,8 +141,8 @@ public class MenuScreen : MonoBehaviour {
             MenuSkin = Resources.Load("DM_GUI_Menu_Skin") as GUISkin,
             InGameMenu = Resources.Load("DM_GUI_In-Game_Menu_Skin") as GUISkin,
             LabelRect = new Rect(0f, 150f, 300f, 50f),
-            MessageRect = new Rect(0f, 165f, MoveDelta * 1.8f, MoveDelta),
-            ButtonsRect = new Rect(45f, 250f, 85f, MoveDelta * 0.2f),
+            MessageRect = new Rect(0f, 165f, 180f, 100f),
+            ButtonsRect = new Rect(45f, 250f, 85f, 20f),
             FrameRect = new Rect(0f, 70f, 240f, 300f),
             Background = Resources.Load("dialog-background") as Texture2D,
             Frame = Resources.Load("dialog-frame") as Texture2D
@@ -183,12 +183,12 @@ public class MenuScreen : MonoBehaviour {
         var labelLeftStyle = new GUIStyle();
         labelLeftStyle.font = fontLeft;
         labelLeftStyle.alignment = TextAnchor.MiddleRight;
-        labelLeftStyle.normal.textColor = new Color(1f, 0.92156863f, 0.101960786f);
+        labelLeftStyle.normal.textColor = new Color(255/255f, 235/255f, 26/255f);
 
         var labelRightStyle = new GUIStyle();
         labelRightStyle.font = fontLeft;
         labelRightStyle.alignment = TextAnchor.MiddleLeft;
-        labelRightStyle.normal.textColor = new Color(0.027450980f, 0.38431373f, 0.13725491f);
+        labelRightStyle.normal.textColor = new Color(7/255f, 98/255f, 35/255f);
 
         float y = 0f;
         foreach (var item in lists) {
@@ -274,7 +274,7 @@ public class MenuScreen : MonoBehaviour {
                 arrowUpDown *= -1f;
             }
             arrowDelta += arrowUpDown;
-            GUI.DrawTexture(Tools.ScaleRect(new Rect(arrowX, arrowY + arrowDelta / 8f, MoveDelta, MoveDelta), true, true), Resources.Load("menuStoreArrow") as Texture);
+            GUI.DrawTexture(Tools.ScaleRect(new Rect(arrowX, arrowY + arrowDelta / 8f, 100f, 100f), true, true), Resources.Load("menuStoreArrow") as Texture);
 
 
             GUI.depth = oldGuiDepth;
