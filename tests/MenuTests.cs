@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The menu scene's jobs (M1..M6), played through the example's level 0.
+// The menu scene's jobs, played through the example's level 0.
 public class MenuTests
 {
 	[Fact]

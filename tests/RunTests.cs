@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The game scene's jobs (G1..G9), played through the example's level 1.
+// The game scene's jobs, played through the example's level 1.
 public class RunTests
 {
 	[Fact]

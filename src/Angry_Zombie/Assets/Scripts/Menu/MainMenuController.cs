@@ -130,9 +130,9 @@ public class MainMenuController : MonoBehaviour
     private static void Loadleaderboard()
     {
 
-        Social.LoadScores(LeaderboardID, (IScore[] success) =>
+        Social.LoadScores(LeaderboardID, (IScore[] scores) =>
         {
-            ProcessLoadedScores(success);
+            ProcessLoadedScores(scores);
         });
 
     }
