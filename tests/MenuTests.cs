@@ -75,6 +75,11 @@ public class MenuTests
 		Assert.DoesNotContain("too few coins", store);
 		Assert.Contains("label \"1,000\"", store);
 		Assert.Equal(2, PlayerPrefs.GetInt("GoldenStaffLevel"));
+
+		// The arrow hints at scrolling until the player has scrolled.
+		Assert.Contains("<menuStoreArrow>", store);
+		Player.Play("swipe up");
+		Assert.DoesNotContain("<menuStoreArrow>", Player.Screen());
 	}
 
 	[Fact]

@@ -10,6 +10,17 @@ public class RunTests
 	{
 		Player.StartRun();
 		Transform person = PersonController.Instance.Person;
+		// A finger that the phone cancels neither steers nor ducks, then or at the next swipe.
+		float start = person.localPosition.y;
+		Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(320, 900) });
+		Host.Frames(1);
+		Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Canceled, position = new Vector2(320, 900) });
+		Player.Play("wait 2", "swipe right");
+		Assert.Equal(1, PersonController.Instance.CurrentStripe);
+		Assert.Equal(start, person.localPosition.y, 2);
+		// A jump in the rightmost stripe has its animation timed too.
+		Player.Play("swipe up", "wait 30", "swipe left", "wait 15");
+		Assert.True(PersonController.Instance.CharacterModelInnerHolder.GetComponent<Animation>()["jump"].speed < 1);
 		Player.WaitFor(Obstacle.ObstacleType.ArcLeft, 40);
 		float height = person.localPosition.y;
 		Player.Play("swipe left", "wait 15");

@@ -30,7 +30,7 @@ public class InputController : MonoBehaviour {
         public Vector2 startPosition;
         public Touch touch;
 
-        public bool IsTouchExists { get { return GetTouchById(fingerId, out touch); } }
+        public bool IsTouchExists { get { Touch current; if (!GetTouchById(fingerId, out current)) return false; touch = current; return true; } }
 
         public override string ToString()
         {
@@ -125,10 +125,11 @@ public class InputController : MonoBehaviour {
         List<InputTouch> handledTouches = new List<InputTouch>();
         foreach (var t in Touches)
         {
-            if (!t.IsTouchExists
+            bool exists = t.IsTouchExists;
+            if (!exists
                 || t.touch.phase == TouchPhase.Moved || t.touch.phase == TouchPhase.Ended)
             {
-                if (EvaluateTouch(t))
+                if (EvaluateTouch(t) || !exists)
                     handledTouches.Add(t);
             }
         }
@@ -170,7 +171,8 @@ public class InputController : MonoBehaviour {
             }
         }
 
-        ResetInput();
+        if (RealInput == InputType.None)
+            ResetInput();
 
         if (touch.touch.phase == TouchPhase.Ended)
             return true;

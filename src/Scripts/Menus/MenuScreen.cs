@@ -186,7 +186,7 @@ public class MenuScreen : MonoBehaviour {
         labelLeftStyle.normal.textColor = new Color(255/255f, 235/255f, 26/255f);
 
         var labelRightStyle = new GUIStyle();
-        labelRightStyle.font = fontLeft;
+        labelRightStyle.font = fontRight;
         labelRightStyle.alignment = TextAnchor.MiddleLeft;
         labelRightStyle.normal.textColor = new Color(7/255f, 98/255f, 35/255f);
 
@@ -274,7 +274,9 @@ public class MenuScreen : MonoBehaviour {
                 arrowUpDown *= -1f;
             }
             arrowDelta += arrowUpDown;
-            GUI.DrawTexture(Tools.ScaleRect(new Rect(arrowX, arrowY + arrowDelta / 8f, 100f, 100f), true, true), Resources.Load("menuStoreArrow") as Texture);
+            if (PlayerPrefs.GetInt("StoreArrow") == 0) {
+                GUI.DrawTexture(Tools.ScaleRect(new Rect(arrowX, arrowY + arrowDelta / 8f, 100f, 100f), true, true), Resources.Load("menuStoreArrow") as Texture);
+            }
 
 
             GUI.depth = oldGuiDepth;

@@ -873,11 +873,11 @@ public class PersonController : MonoBehaviour
         }
 
 
-        if (movingUp && CurrentStripe < maxStripe)
+        if (movingUp)
         {
             UpAnimationDuration();
         }
-        else if (movingDown && CurrentStripe > minStripe)
+        else if (movingDown)
         {
             UpAnimationDuration();
         }
